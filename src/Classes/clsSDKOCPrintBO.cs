@@ -1045,6 +1045,10 @@ namespace SDKOCPrintGUI.Classes
 						{
 							m_OnUpdateTreeNode(pareantID, XMLCatalogEntry);
 						}
+						if (m_OnSetTreeNodeToError != null && XMLCatalogEntry.Length != 0)
+						{
+							m_OnSetTreeNodeToError();
+						}
 					}
 				}
 			}
@@ -1188,9 +1192,9 @@ namespace SDKOCPrintGUI.Classes
 
 		/// <summary>
 		/// Replays the queued change requests through the public callback. Because printing and
-		/// tree creation are normally finished by then, each request takes the direct path. That
-		/// path can queue into this same list while it is being walked, and the loop condition sees
-		/// the growing count.
+		/// tree creation are normally finished by then, each request takes the direct path. The
+		/// queue is emptied first, so that path does not find the request already queued and drop
+		/// it.
 		/// </summary>
 		public void RefreshPrintCatalogChanges()
 		{
@@ -1198,10 +1202,12 @@ namespace SDKOCPrintGUI.Classes
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| RefreshPrintCatalogChanges::begin m_CatalogChangeRequest = " + m_CatalogChangeRequest.Count.ToString());
 			if (m_CatalogChangeRequest != null)
 			{
-				for (; i<m_CatalogChangeRequest.Count && m_CatalogChangeRequest.Count>0 ; i++)
+				object[] requests = m_CatalogChangeRequest.ToArray();
+				m_CatalogChangeRequest.Clear();
+				for (; i<requests.Length ; i++)
 				{
 					object[] arg;
-					arg=(object[])m_CatalogChangeRequest[i];
+					arg=(object[])requests[i];
 					string ModuleID = (string)arg[0];
 					
 					//These calls will be needed /SDKOCPrintGUI got new printdata
@@ -1218,9 +1224,6 @@ namespace SDKOCPrintGUI.Classes
 					{
 					}
 				}
-				// Clearing after the loop also drops entries that the replay itself queued. A
-				// worker started during the replay may find the list already empty.
-				m_CatalogChangeRequest.Clear();
 				Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| RefreshPrintCatalogChanges::End");
 			}
 		}
@@ -2011,6 +2014,10 @@ namespace SDKOCPrintGUI.Classes
 		public void OnError(string bstrModuleID, string bstrTextMessage)
 		{
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| OnError::Begin");
+			if (m_OnModuleError != null)
+			{
+				m_OnModuleError(bstrTextMessage);
+			}
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| OnError::End");
 		}
 
@@ -2021,6 +2028,10 @@ namespace SDKOCPrintGUI.Classes
 							SDKOCPRINTTYPELIBLib.enumSDKMessageBoxButton SDKMessageBoxDefaultButton)
 		{
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| OnUserMessage::Begin");
+			if (m_OnModuleUserMessage != null)
+			{
+				return m_OnModuleUserMessage(bstrModuleID, bstrErrorMessage, SDKMessageBoxType, SDKMessageBoxButtons, SDKMessageBoxDefaultButton);
+			}
 			return default(SDKOCPRINTTYPELIBLib.enumSDKMessageBoxButton);
 		}
 		#endregion client notification

@@ -359,11 +359,11 @@ namespace SDKOCPrintGUI.Classes
                 {
                     break;
                 }
+                catEntry = null;
             }
 
 
-            // If nothing matches, this returns the last entry checked instead of null; it is null
-            // only when the list is empty.
+            // If nothing matches, this returns null.
             return catEntry;
         }
 

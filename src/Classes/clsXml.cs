@@ -287,8 +287,8 @@ namespace SDKOCPrintGUI.Classes
         }
 
         /// <summary>
-        /// Writes the status into the selectedDefault and enabled attributes as "True" or "False"
-        /// (bool.ToString). The finished and canceled states enable the entry but clear its
+        /// Writes the status into the selectedDefault and enabled attributes as "true" or "false"
+        /// (XmlConvert form). The finished and canceled states enable the entry but clear its
         /// selection.
         /// </summary>
         public void SynchPrintCtalogEntry(SDKOCPrintGUI.Classes.Data.EnumStatusType eStatus,
@@ -324,8 +324,8 @@ namespace SDKOCPrintGUI.Classes
 
                 try
                 {
-                    SetAttribute(node, "selectedDefault", bSelected.ToString());
-                    SetAttribute(node, "enabled", bEnabled.ToString());
+                    SetAttribute(node, "selectedDefault", XmlConvert.ToString(bSelected));
+                    SetAttribute(node, "enabled", XmlConvert.ToString(bEnabled));
                 }
                 catch { }
             }
@@ -364,6 +364,7 @@ namespace SDKOCPrintGUI.Classes
                 if (inStream != null)
                 {
                     XmlTextReader xReader = new XmlTextReader(inStream);
+                    xReader.MoveToContent();
                     ret = xReader.ReadOuterXml();
                     inStream.Close();
                     inStream = null;
