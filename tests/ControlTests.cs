@@ -49,6 +49,7 @@ namespace SDKOCPrintGUI.Tests
 			using (Form form = new Form())
 			{
 				ctrlExTreeView tree = new ctrlExTreeView();
+				Assert.Equal(6, tree.TrMain.ImageList.Images.Count);
 				tree.Dock = DockStyle.Fill;
 				form.Controls.Add(tree);
 				tree.TrMain.Nodes.AddRange(new[] { p, q });
