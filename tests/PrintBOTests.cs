@@ -111,11 +111,13 @@ namespace SDKOCPrintGUI.Tests
 		public void UpdateChildsPushesSettingsToEnabledEntries()
 		{
 			string catalog = Catalog("A", Entry("A", "Module A", Entry("A1", "On") + Entry("A2", "Off", enabled: false)));
-			TreeNode a = Tree(Scan(new TestModule(catalog))).Nodes[0];
+			clsSDKOCPrintBO bo = Scan(new TestModule(catalog));
+			TreeNode a = Tree(bo).Nodes[0];
 			Tag(a).ColorPrinting = true;
 			Tag(a).PaperOrientation = enumOrinentationType.landscape;
 
-			UpdateBoth(a);
+			bo.UpdateChilds(ref a, "ColorPrinting");
+			bo.UpdateChilds(ref a, "PaperOrientation");
 
 			Assert.True(Tag(a.Nodes[0]).ColorPrinting);
 			Assert.Equal(enumOrinentationType.landscape, Tag(a.Nodes[0]).PaperOrientation);
@@ -123,13 +125,6 @@ namespace SDKOCPrintGUI.Tests
 			Assert.StartsWith("<PrintCatalog", Tag(a).XMLDefinition);
 			Assert.False(Tag(a.Nodes[1]).ColorPrinting);
 			Assert.Contains("orientation=\"portrait\"", Tag(a.Nodes[1]).XMLDefinition);
-		}
-
-		private static void UpdateBoth(TreeNode node)
-		{
-			clsSDKOCPrintBO bo = NewBO();
-			bo.UpdateChilds(ref node, "ColorPrinting");
-			bo.UpdateChilds(ref node, "PaperOrientation");
 		}
 
 		[Fact]
