@@ -284,7 +284,8 @@ namespace SDKOCPrintGUI.Tests
 			clsSDKOCPrintBO bo = NewBO();
 			bool released = false;
 			AutoResetEvent asked = new AutoResetEvent(false);
-			bo.OnTreeUpdateFinish += delegate { asked.Set(); return released; };
+			// The answer is taken before signalling, so a release made after the wake-up is seen at the next ask.
+			bo.OnTreeUpdateFinish += delegate { bool answer = released; asked.Set(); return answer; };
 			ManualResetEvent done = new ManualResetEvent(false);
 			bo.OnScanCompleted += delegate { done.Set(); };
 			ArrayList list = new ArrayList();
