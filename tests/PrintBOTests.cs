@@ -51,15 +51,21 @@ namespace SDKOCPrintGUI.Tests
 		{
 			TestModule notifyFails = new TestModule(EntryB) { NotifyError = new System.Exception("notify") };
 			TestModule catalogFails = new TestModule(EntryB) { CatalogError = new System.Exception("catalog") };
+			TestModule subFails = new TestModule(EntryB) { CatalogError = new System.Exception("sub") };
+			TestModule subGood = new TestModule(Entry("S", "Sub"));
+			ParentModule parent = new ParentModule(CatalogA, subFails, subGood);
 
-			TreeNode root = Tree(Scan(notifyFails, catalogFails));
+			// M0 has no print interface and is dropped; a sub-module is described by its parent's id.
+			TreeNode root = Tree(Scan("no print interface", notifyFails, catalogFails, parent));
 
 			Assert.DoesNotContain("GetPrintCatalog", notifyFails.Calls);
-			Assert.Equal(new[] { "M0", "M1" }, Texts(root.Nodes));
-			foreach (TreeNode node in root.Nodes)
+			Assert.Equal(new[] { "M1", "M2", "Module A", "M3", "Sub" }, Texts(root.Nodes));
+			object[] modules = { notifyFails, catalogFails, parent, subFails, subGood };
+			for (int i = 0; i < modules.Length; i++) Assert.Same(modules[i], Tag(root.Nodes[i]).ModulePrint);
+			foreach (int i in new[] { 0, 1, 3 })
 			{
-				Assert.False(Tag(node).enabled);
-				Assert.Equal(EnumStatusType.StatusError, Tag(node).PrintData.ModuleStatus.Status);
+				Assert.False(Tag(root.Nodes[i]).enabled);
+				Assert.Equal(EnumStatusType.StatusError, Tag(root.Nodes[i]).PrintData.ModuleStatus.Status);
 			}
 		}
 

@@ -1251,7 +1251,7 @@ namespace SDKOCPrintGUI.Classes
 				}
 				// Runs before the enumerator is taken, so that sub-modules appended here are
 				// enumerated too, and modules without a print interface are already dropped.
-				// Dropping one shifts later indexes in m_Modules but not in m_Modules_ID.
+				// It keeps m_Modules_ID index-aligned with m_Modules.
 				SearchPrintableSubmodules();
 				m_enumModules = m_Modules.GetEnumerator();
 				if (m_enumModules != null)
@@ -1340,11 +1340,14 @@ namespace SDKOCPrintGUI.Classes
 				{
 					Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| SearchPrintableSubmodules ->catch mod2");
 				}
+				// A sub-module has no id of its own: it is described by its parent's.
+				string strParentID = (string)m_Modules_ID[eCounter];
 				if(ptrModulePrint==null)
 				{
 					Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| SearchPrintableSubmodules ->modPrint == null " );
-					//this module has no print interface: remove it from modules list
+					//this module has no print interface: remove it and its id from the lists
 					m_Modules.RemoveAt(eCounter);
+					m_Modules_ID.RemoveAt(eCounter);
 					iModuleCount--;
 				}else{
 					eCounter+=1;
@@ -1361,6 +1364,7 @@ namespace SDKOCPrintGUI.Classes
 							for (int submod = subModArray.GetLowerBound(0); submod <= subModArray.GetUpperBound(0); submod++)
 							{
 								m_Modules.Add(subModArray[submod]);
+								m_Modules_ID.Add(strParentID);
 							}
 						}
 						subModArray=null;
