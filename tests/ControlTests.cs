@@ -46,13 +46,17 @@ namespace SDKOCPrintGUI.Tests
 		{
 			TreeNode c1 = Node("C1", true), c2 = Node("C2", true), d = Node("D", false), e = Node("E", true);
 			TreeNode p = Node("P", true, c1, c2, d), q = Node("Q", false, e);
+			// As the example builds it: a root holding a catalog whose two children are checked by
+			// default, and a disabled child that is not.
+			TreeNode l = Node("L", true, Node("L1", true), Node("L2", true)), lk = Node("LK", false), r = Node("R", true, l, lk);
+			Support.Tag(l).selectedDefault = Support.Tag(lk).selectedDefault = false;
 			using (Form form = new Form())
 			{
 				ctrlExTreeView tree = new ctrlExTreeView();
 				Assert.Equal(6, tree.TrMain.ImageList.Images.Count);
 				tree.Dock = DockStyle.Fill;
 				form.Controls.Add(tree);
-				tree.TrMain.Nodes.AddRange(new[] { p, q });
+				tree.TrMain.Nodes.AddRange(new[] { p, q, r });
 				tree.TrMain.ExpandAll();
 				form.Show();
 				Application.DoEvents();
@@ -79,6 +83,11 @@ namespace SDKOCPrintGUI.Tests
 				Assert.True(q.Checked);
 				ClickIcon(tree, e);
 				Assert.Equal(new[] { 0, 3 }, new[] { e.ImageIndex, q.ImageIndex });
+
+				Support.NewBO().SynchronizeTree(ref r, true);
+				Assert.Equal(new[] { 1, 3 }, new[] { l.ImageIndex, lk.ImageIndex });
+				ClickIcon(tree, lk);
+				Assert.False(lk.Checked);
 
 				tree.TrMain.Focus();
 				Message tab = Key(Keys.Tab);

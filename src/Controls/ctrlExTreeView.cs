@@ -443,6 +443,8 @@ namespace SDKOCPrintGUI.Controls
             if (bChecked)
             {
                 nodeRoot.Checked = bChecked;
+                // Mono raises AfterCheck only on a change, so the icon is refreshed here.
+                updateIcons(nodeRoot);
                 if (nodeRoot.Parent != null)
                 {
                     checkParents(nodeRoot.Parent, bChecked);
@@ -504,6 +506,11 @@ namespace SDKOCPrintGUI.Controls
                     if (bClick)
                     {
                         checkChilds(node, bChecked);
+                    }
+                    else
+                    {
+                        // No AfterCheck comes for a skipped child, so its icon is set here.
+                        updateIcons(node);
                     }
                 }
             }
