@@ -311,6 +311,15 @@ namespace SDKOCPrintGUI.Tests
 			clsSDKOCPrintBO scanned = Scan(first);
 			scanned.ClearAllPrintModules();
 			Assert.Empty(Tree(scanned).Nodes);
+
+			// A scan after the clear labels its error entry with its own id.
+			ManualResetEvent rescanned = new ManualResetEvent(false);
+			scanned.OnScanCompleted += delegate { rescanned.Set(); };
+			ArrayList again = new ArrayList();
+			again.Add(new object[] { new TestModule(EntryB) { CatalogError = new System.Exception("catalog") }, "secondFail" });
+			Assert.True(scanned.ScanAllPrintModules(ref again));
+			Assert.True(rescanned.WaitOne(10000));
+			Assert.Equal("secondFail", Tree(scanned).Nodes[0].Text);
 		}
 
 		private static string[] Texts(TreeNodeCollection nodes)

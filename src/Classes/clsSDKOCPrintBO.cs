@@ -1305,6 +1305,10 @@ namespace SDKOCPrintGUI.Classes
 			{
 				m_ModulesXmlData.Clear();
 			}
+			if (m_Modules_ID != null)
+			{
+				m_Modules_ID.Clear();
+			}
 		}
 
 		/// <summary>
