@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Microsoft.Win32;
 using SDKOCPrintGUI.Classes;
 using SDKOCPrintGUI.Classes.PDFConverter;
@@ -53,6 +54,13 @@ namespace SDKOCPrintGUI.Tests
 			Assert.True(converter.runMerge(Path.Combine(dir, "merged.ps") + " " + ps + " " + ps, out output), output);
 			Assert.Contains("%%Pages: 2", File.ReadAllText(Path.Combine(dir, "merged.ps")));
 
+			// More output than a pipe buffer holds.
+			string chatty = Path.Combine(dir, "chatty.ps");
+			File.WriteAllText(chatty, "%!PS\n1 1 30000 { = } for showpage\n");
+			Task<bool> run = Task.Run(delegate { string o; return converter.convertPsToPDF(chatty, Path.Combine(dir, "chatty.pdf"), out o); });
+			Assert.True(run.Wait(60000), "converter finished");
+			Assert.True(run.Result);
+
 			Assert.False(converter.convertPsToPDF(Path.Combine(dir, "missing.ps"), Path.Combine(dir, "none.pdf"), out output));
 			Assert.Contains("undefinedfilename", output);
 			Assert.False(converter.convertPsToPDF("", Path.Combine(dir, "none.pdf"), out output));
@@ -87,6 +95,9 @@ namespace SDKOCPrintGUI.Tests
 				Registry.LocalMachine.OpenSubKey("SOFTWARE\\" + module + "\\Trace", true).SetValue("Mode", 3);
 				Logging.LogHelper.AddLog("plain line");
 				Logging.LogHelper.AddLog("catalog <PrintCatalog id=\"A\"><PrintCatalogEntry name=\"A\" /></PrintCatalog>");
+				// A write that fails leaves the file free for the next line.
+				Logging.LogHelper.AddLog(null);
+				Logging.LogHelper.AddLog("after a failed write");
 			}
 			finally
 			{
@@ -95,13 +106,14 @@ namespace SDKOCPrintGUI.Tests
 			Logging.LogHelper.AddLog("after unregister");
 
 			string[] lines = File.ReadAllLines(trace);
-			Assert.Equal(5, lines.Length);
+			Assert.Equal(6, lines.Length);
 			Assert.EndsWith("| plain line", lines[0]);
 			Assert.EndsWith("| catalog ", lines[1]);
 			int margin = lines[1].IndexOf('|');
 			Assert.Equal(new string(' ', margin) + "<PrintCatalog id=\"A\">", lines[2]);
 			Assert.Equal(new string(' ', margin + 4) + "<PrintCatalogEntry name=\"A\" />", lines[3]);
 			Assert.Equal(new string(' ', margin) + "</PrintCatalog>", lines[4]);
+			Assert.EndsWith("| after a failed write", lines[5]);
 			File.Delete(trace);
 		}
 	}

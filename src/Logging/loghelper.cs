@@ -124,84 +124,93 @@ namespace Logging
 								if (m_strLogPath.Length != 0) 
 								{							
 									FileStream fileData = File.Open(m_strLogPath, FileMode.Append, FileAccess.Write);
-									if (fileData != null) 
-									{						
-										StreamWriter streamData = new StreamWriter(fileData);
-										if (streamData != null) 
-										{
-											// Line layout is "time<TAB> |   ThreadId = n<TAB> |
-											// message".
-											string strTemp = DateTime.Now.TimeOfDay.ToString();
-											strTemp += "\t";
-											strTemp += " | ";
-											strTemp += "  ThreadId = " + AppDomain.GetCurrentThreadId().ToString();
-											strTemp += "\t";
-											strTemp += " | ";
-											strTemp += sMessage;
-
-											// Messages that contain XML are written one tag per
-											// line with indentation; all other messages are
-											// written as a single line.
-											if(sMessage.IndexOf("<?xml") != -1 || sMessage.IndexOf("<PrintCatalog") != -1)
+									try
+									{
+										// A write step that throws still closes the file, so later lines can be
+										// appended.
+										if (fileData != null) 
+										{						
+											StreamWriter streamData = new StreamWriter(fileData);
+											if (streamData != null) 
 											{
+												// Line layout is "time<TAB> |   ThreadId = n<TAB> |
+												// message".
+												string strTemp = DateTime.Now.TimeOfDay.ToString();
+												strTemp += "\t";
+												strTemp += " | ";
+												strTemp += "  ThreadId = " + AppDomain.GetCurrentThreadId().ToString();
+												strTemp += "\t";
+												strTemp += " | ";
+												strTemp += sMessage;
 
-												// The column of the first "|" sets the left margin,
-												// so the tag lines line up under the header.
-												int iMethodNamePos = strTemp.IndexOf("|");
-												int iIndentSpaces = 0;
-
-												// The header, everything before the first "<", goes
-												// on its own line.
-												streamData.WriteLine(strTemp.Substring(0, strTemp.IndexOf("<")));
-												strTemp = strTemp.Remove(0, strTemp.IndexOf("<"));
-											
-												// Text after the last ">" is never written.
-												while(strTemp.Length != 0 && strTemp.IndexOf(">") != -1)
+												// Messages that contain XML are written one tag per
+												// line with indentation; all other messages are
+												// written as a single line.
+												if(sMessage.IndexOf("<?xml") != -1 || sMessage.IndexOf("<PrintCatalog") != -1)
 												{
-													bool bIndent = true;
-													string strXMLTag = strTemp.Substring(0, strTemp.IndexOf(">") + 1);
 
-													// Wenn es ein schließender Tag ist
-													if(strTemp.IndexOf("</") == 0)
+													// The column of the first "|" sets the left margin,
+													// so the tag lines line up under the header.
+													int iMethodNamePos = strTemp.IndexOf("|");
+													int iIndentSpaces = 0;
+
+													// The header, everything before the first "<", goes
+													// on its own line.
+													streamData.WriteLine(strTemp.Substring(0, strTemp.IndexOf("<")));
+													strTemp = strTemp.Remove(0, strTemp.IndexOf("<"));
+											
+													// Text after the last ">" is never written.
+													while(strTemp.Length != 0 && strTemp.IndexOf(">") != -1)
 													{
-														// A closing tag steps out one level before it is
-														// written, so it lines up with its opening tag.
-														iIndentSpaces -= 4;
-														bIndent = false;
-													}
+														bool bIndent = true;
+														string strXMLTag = strTemp.Substring(0, strTemp.IndexOf(">") + 1);
 
-													// Codeline auffüllen, so daß die Codelines untereinander stehen
-													strTemp = strTemp.PadLeft(iMethodNamePos + iIndentSpaces + strTemp.Length , ' ');
-													streamData.WriteLine(strTemp.Substring(0 , strTemp.IndexOf(">") + 1));
-													strTemp = strTemp.Remove(0 , strTemp.IndexOf(">") + 1);
-
-													// A self-closing tag opens no level, so the step it
-													// received in advance is taken back.
-													if(strXMLTag.IndexOf("/>") != -1)
-													{
-														iIndentSpaces -= 4;
-													}
-
-													// Indentation grows only when the next tag follows
-													// directly; text between tags keeps the current
-													// depth.
-													if(strTemp.IndexOf("<") == 0)
-													{
-														if(bIndent)
+														// Wenn es ein schließender Tag ist
+														if(strTemp.IndexOf("</") == 0)
 														{
-															iIndentSpaces += 4;
+															// A closing tag steps out one level before it is
+															// written, so it lines up with its opening tag.
+															iIndentSpaces -= 4;
+															bIndent = false;
+														}
+
+														// Codeline auffüllen, so daß die Codelines untereinander stehen
+														strTemp = strTemp.PadLeft(iMethodNamePos + iIndentSpaces + strTemp.Length , ' ');
+														streamData.WriteLine(strTemp.Substring(0 , strTemp.IndexOf(">") + 1));
+														strTemp = strTemp.Remove(0 , strTemp.IndexOf(">") + 1);
+
+														// A self-closing tag opens no level, so the step it
+														// received in advance is taken back.
+														if(strXMLTag.IndexOf("/>") != -1)
+														{
+															iIndentSpaces -= 4;
+														}
+
+														// Indentation grows only when the next tag follows
+														// directly; text between tags keeps the current
+														// depth, and text ending in a closing tag opens no
+														// level.
+														if(strTemp.IndexOf("<") == 0)
+														{
+															if(bIndent && strXMLTag.IndexOf("</") == -1)
+															{
+																iIndentSpaces += 4;
+															}
 														}
 													}
 												}
+												else
+												{
+													streamData.WriteLine(strTemp);
+												}
 											}
-											else
-											{
-												streamData.WriteLine(strTemp);
-											}
+											streamData.Close();
 										}
-										streamData.Close();
 									}
-									fileData.Close();
+									finally
+									{
+										fileData.Close();
+									}
 								}
 							}
 						}

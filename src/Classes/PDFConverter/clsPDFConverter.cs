@@ -132,12 +132,13 @@ namespace SDKOCPrintGUI.Classes.PDFConverter
                 // Start returns false if no new process was started; the exit code check below
                 // decides the result once it has run.
                 bSuccess                   = process.Start();
-                // Both streams are read only after the process exits; if the converter fills a
-                // pipe buffer, it blocks and this wait never returns.
+                // Both streams are read while the process runs, stderr on another thread, so the
+                // converter never blocks on a full pipe buffer.
+                System.Threading.Tasks.Task<string> StdErrTask = process.StandardError.ReadToEndAsync();
+                StdOutStream                    = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
 
-                string StdErrStream                    = process.StandardError.ReadToEnd();
-                StdOutStream                    = process.StandardOutput.ReadToEnd();
+                string StdErrStream                    = StdErrTask.Result;
 
                 if (process.ExitCode != 0) 
                 {
