@@ -114,9 +114,14 @@ namespace SDKOCPrintGUI.Tests
 			Assert.True(xml.LoadValidateXml(schema, catalog, clsXml.enumXmlLoadingType.XmlAsFile));
 			Assert.StartsWith("<PrintCatalog id=\"B\">", xml.ResourceXmlFile);
 
-			Assert.True(xml.LoadValidateXml(clsXMLCatalogEntry.c_sXmlSchema, clsXMLCatalogEntry.c_sXmlSchema, clsXml.enumXmlLoadingType.XmlAsResource));
-			Assert.Contains("<xs:element name=\"PrintCatalog\">", xml.ResourceXmlFile);
+			// The schema read as a resource is well-formed but no catalog.
+			Assert.False(xml.LoadValidateXml(clsXMLCatalogEntry.c_sXmlSchema, clsXMLCatalogEntry.c_sXmlSchema, clsXml.enumXmlLoadingType.XmlAsResource));
+			Assert.Contains("***Validation error", xml.ValidationResult);
 			Assert.StartsWith("<xs:schema", clsXml.LoadResourceXml(clsXMLCatalogEntry.c_sXmlSchema));
+			Assert.False(xml.LoadValidateXml(clsXMLCatalogEntry.c_sXmlSchema, Entry("A", "A").Replace("enabled=\"true\"", "enabled=\"maybe\""), clsXml.enumXmlLoadingType.XmlAsText));
+			Assert.Contains("***Validation error", xml.ValidationResult);
+			Assert.False(xml.LoadValidateXml("no.such.schema", Entry("A", "A"), clsXml.enumXmlLoadingType.XmlAsText));
+			Assert.Contains("no.such.schema", xml.ValidationResult);
 
 			Assert.False(xml.LoadValidateXml(clsXMLCatalogEntry.c_sXmlSchema, "<PrintCatalogEntry>", clsXml.enumXmlLoadingType.XmlAsText));
 			Assert.Contains("***Xml error", xml.ValidationResult);

@@ -452,21 +452,20 @@ namespace SDKOCPrintGUI.Classes
                                 PrintData.ModuleData.id = clsXml.GetAttribute(newNode, "id", "");
                                 PrintData.ModuleData.displayInterfacePtr = clsXml.GetAttribute(newNode, "displayInterfacePtr", "");
                             }
+                        }
 
-                            // The status is read inside the ModuleData loop, so it is only set
-                            // when at least one ModuleData element exists.
-                            if (statusNode != null)
+                        // The status is read once, after the ModuleData loop.
+                        if (statusNode != null)
+                        {
+                            try
                             {
-                                try
-                                {
-                                    PrintData.ModuleStatus.Status = (EnumStatusType)Enum.Parse(typeof(EnumStatusType), clsXml.GetAttribute(statusNode, "Status", ""));
-                                }
-                                catch
-                                {
-                                    // A missing or unknown status name makes Enum.Parse throw, and
-                                    // the status falls back to unknown.
-                                    PrintData.ModuleStatus.Status = EnumStatusType.StatusUnknown;
-                                }
+                                PrintData.ModuleStatus.Status = (EnumStatusType)Enum.Parse(typeof(EnumStatusType), clsXml.GetAttribute(statusNode, "Status", ""));
+                            }
+                            catch
+                            {
+                                // A missing or unknown status name makes Enum.Parse throw, and
+                                // the status falls back to unknown.
+                                PrintData.ModuleStatus.Status = EnumStatusType.StatusUnknown;
                             }
                         }
                     }

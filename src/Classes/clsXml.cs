@@ -78,11 +78,16 @@ namespace SDKOCPrintGUI.Classes
             // Read Schema        
             try
             {
-                // A missing resource name gives a null stream here rather than an exception.
+                // A missing resource name gives a null stream rather than an exception; it is
+                // reported like a missing schema file.
                 if (LoadingType == enumXmlLoadingType.XmlAsResource || LoadingType == enumXmlLoadingType.XmlAsText)
                 {
                     xmlEntryPointsSchemaStream =
                         asmbl.GetManifestResourceStream(XmlSchemaPath);
+                    if (xmlEntryPointsSchemaStream == null)
+                    {
+                        throw new FileNotFoundException("Could not find the schema resource " + XmlSchemaPath + ".");
+                    }
                 }
                 if (LoadingType == enumXmlLoadingType.XmlAsFile)
                 {
@@ -121,12 +126,17 @@ namespace SDKOCPrintGUI.Classes
             {
                 this.m_sParseResult = ex.Message;
                 this.m_bHasErrors = true;
+                if (xmlEntryPointsSchemaStream != null)
+                {
+                    xmlEntryPointsSchemaStream.Close();
+                }
                 return false;
             }
 
-            // A null resolver keeps the parser from fetching external DTDs or entities while
-            // reading.
-            reader.XmlResolver = null;
+            // A resolver with nothing preloaded and no fallback keeps the parser from fetching
+            // external DTDs, entities or schemas while reading. (Mono, unlike .NET, ignores the
+            // added schema when the resolver is null.)
+            reader.XmlResolver = new System.Xml.Resolvers.XmlPreloadedResolver(System.Xml.Resolvers.XmlKnownDtds.None);
             // Document validation errors arrive through the reader, and errors while compiling the
             // schema arrive through Schemas. Both feed the same log.
             reader.ValidationEventHandler += new ValidationEventHandler(xmlValidator_ValidationEventHandler);
@@ -150,7 +160,6 @@ namespace SDKOCPrintGUI.Classes
                 doc = new XmlDocument();
                 doc.Load(reader);
 
-                this.m_bHasErrors = false;
                 bSuccess = true;
             }
             catch (XmlException ex1)
