@@ -13,6 +13,12 @@ namespace SDKOCPrintGUI.Tests
 	[ProgId("SDKOCPrintGUI.Tests.Hosted")]
 	public class HostedControl : UserControl
 	{
+		public static int Created;
+
+		public HostedControl()
+		{
+			Created++;
+		}
 	}
 
 	public class ControlTests
@@ -76,6 +82,12 @@ namespace SDKOCPrintGUI.Tests
 				Raise(tree.TrMain, "OnKeyPress", new KeyPressEventArgs(' '));
 				Assert.Equal(new[] { true, true, false }, new[] { c2.Checked, p.Checked, d.Checked });
 				Assert.Equal(2, p.ImageIndex);
+				Assert.Equal("selection C1=True selection P=False selection P=True ", seen);
+				// Space, like a click, leaves a disabled entry as it is.
+				tree.TrMain.SelectedNode = d;
+				Raise(tree.TrMain, "OnKeyPress", new KeyPressEventArgs(' '));
+				Assert.Equal(new[] { false, true }, new[] { d.Checked, p.Checked });
+				Assert.Equal(2, p.ImageIndex);
 
 				ClickIcon(tree, e);
 				Assert.Equal(new[] { 1, 4 }, new[] { e.ImageIndex, q.ImageIndex });
@@ -131,17 +143,28 @@ namespace SDKOCPrintGUI.Tests
 
 			activator.ActivateControl("SDKOCTitlePage.ctrlPrintSettings");
 			Assert.IsType<SDKOCTitlePage.ctrlPrintSettings>(activator.GetControlInterfaces());
+			// The title page is hosted directly; the activator is not asked to load it.
+			AxAXACTIVATORLib.AxAxActivatorCtrl ax = (AxAXACTIVATORLib.AxAxActivatorCtrl)typeof(ctrlFocusedActivator)
+				.GetField("ctrlAxActivator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(activator);
+			Assert.Null(ax.GetControlInterfaces());
 			activator.CloseControl();
 			Assert.IsType<AxAXACTIVATORLib.AxAxActivatorCtrl>(activator.Controls[0]);
 
+			int created = HostedControl.Created;
 			activator.ActivateControl("SDKOCPrintGUI.Tests.Hosted");
 			HostedControl hosted = Assert.IsType<HostedControl>(activator.GetControlInterfaces());
+			Assert.Equal(created + 1, HostedControl.Created);
 			Assert.Equal(DockStyle.Fill, hosted.Dock);
 			activator.CloseControl();
 			Assert.Null(activator.GetControlInterfaces());
 
 			activator.ActivateControl("No.Such.Control");
 			Assert.Null(activator.GetControlInterfaces());
+
+			// An empty id leaves nothing hosted.
+			activator.ActivateControl("");
+			Assert.Null(activator.GetControlInterfaces());
+			activator.CloseControl();
 		}
 	}
 }

@@ -288,7 +288,8 @@ namespace SDKOCPrintGUI.Controls
                 if (e.KeyChar == ' ')
                 {
                     TreeNode current = TrMain.SelectedNode;
-                    if (current != null)
+                    // As with a click, only enabled icons (indexes 0 to 2) toggle.
+                    if (current != null && current.ImageIndex < 3)
                     {
                         if (OnSelectionChanged != null)
                         {
@@ -305,6 +306,12 @@ namespace SDKOCPrintGUI.Controls
                             current.Checked = true;
                         }
                         checkNodes(current);
+
+                        //raise event
+                        if (OnChecked != null)
+                        {
+                            OnChecked(ref current, current.Checked);
+                        }
                         return;
                     }
                 }

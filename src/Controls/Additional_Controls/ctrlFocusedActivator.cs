@@ -46,13 +46,12 @@ namespace SDKOCPrintGUI.Controls.Additional_Controls
                     ctrlAxActivator.ActivateControl(strProgId);
                 }
             }
-            ctrlAxActivator.ActivateControl(strProgId);
         }
 
         public void CloseControl()
         {
-            // The control type is decided by the name of the first hosted control.
-            if (this.Controls[0].Name == "ctrlPrintSettings")
+            // The control type is decided by the name of the first hosted control, if any.
+            if (this.Controls.Count > 0 && this.Controls[0].Name == "ctrlPrintSettings")
             {
                 this.Controls.Clear();
                 this.Controls.Add(this.ctrlAxActivator);
@@ -62,10 +61,14 @@ namespace SDKOCPrintGUI.Controls.Additional_Controls
 
         /// <summary>
         /// Returns the title-page control itself, or whatever interfaces the ActiveX activator
-        /// exposes.
+        /// exposes, or null when nothing is hosted.
         /// </summary>
         public object GetControlInterfaces()
         {
+            if (this.Controls.Count == 0)
+            {
+                return null;
+            }
             if (this.Controls[0].Name == "ctrlPrintSettings")
             {
                 return this.ctrlTitlePage;
@@ -87,6 +90,9 @@ namespace SDKOCPrintGUI.Controls.Additional_Controls
                 {
                     components.Dispose();
                 }
+                // Either control may be detached from Controls, so each is disposed itself.
+                ctrlAxActivator.Dispose();
+                ctrlTitlePage.Dispose();
             }
             base.Dispose(disposing);
         }
