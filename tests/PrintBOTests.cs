@@ -160,20 +160,29 @@ namespace SDKOCPrintGUI.Tests
 		[Fact]
 		public void StatusChangeIsStoredInTheCatalog()
 		{
-			clsSDKOCPrintBO bo = Scan(new TestModule(CatalogA), new TestModule(EntryB));
-			string[] changed = null;
-			bo.OnUpdateTreeNodeStatus += delegate(string id, enumModuleStatus status) { changed = new[] { id, status.ToString() }; };
+			object[] modules = new object[8];
+			modules[0] = new TestModule(CatalogA);
+			modules[1] = new TestModule(EntryB);
+			for (int i = 2; i < modules.Length; i++) modules[i] = new TestModule(Entry("C" + i, "Module C" + i, selectedDefault: true));
+			clsSDKOCPrintBO bo = Scan(modules);
+			List<string> changed = new List<string>();
+			bo.OnUpdateTreeNodeStatus += delegate(string id, enumModuleStatus status) { lock (changed) changed.Add(id + " " + status); };
 
+			// Callbacks that arrive together are all stored.
 			bo.OnStatusChanged("B", enumModuleStatus.StatusPrinting);
-			SpinWait.SpinUntil(delegate { return changed != null; }, 10000);
+			for (int i = 2; i < modules.Length; i++) bo.OnStatusChanged("C" + i, enumModuleStatus.StatusPrinting);
+			SpinWait.SpinUntil(delegate { lock (changed) return changed.Count == modules.Length - 1; }, 10000);
 
-			Assert.Equal(new[] { "B", "StatusPrinting" }, changed);
+			Assert.Contains("B StatusPrinting", changed);
 			TreeNode root = null;
 			Assert.Empty(CloseMessageBoxes(delegate { root = Tree(bo); }));
-			clsXMLCatalogEntry b = Tag(root.Nodes[1]);
-			Assert.Equal(EnumStatusType.StatusPrinting, b.PrintData.ModuleStatus.Status);
-			Assert.False(b.enabled);
-			Assert.False(b.selectedDefault);
+			for (int i = 1; i < modules.Length; i++)
+			{
+				clsXMLCatalogEntry entry = Tag(root.Nodes[i]);
+				Assert.Equal(EnumStatusType.StatusPrinting, entry.PrintData.ModuleStatus.Status);
+				Assert.False(entry.enabled);
+				Assert.False(entry.selectedDefault);
+			}
 		}
 
 		[Fact]

@@ -25,12 +25,13 @@ namespace SDKOCPrintGUI.Classes
         public string GetNamedParameter(string strParameter)
         {
             string return_string = string.Empty;
-            // Plain substring search, so a name can match inside a longer name or inside a value;
-            // the first occurrence wins.
-            if (m_strInputList.IndexOf(strParameter, 0, m_strInputList.Length) != -1)
+            // The name must open an element and be followed by '=', so it does not match inside a
+            // longer name or inside a value; the first such element wins.
+            int iPosition = (m_strSeperator + m_strInputList).IndexOf(m_strSeperator + strParameter + "=");
+            if (iPosition != -1)
             {
                 string[] arrName  = null;
-                string strParameterString                    = m_strInputList.Substring(m_strInputList.IndexOf(strParameter, 0, m_strInputList.Length));
+                string strParameterString                    = m_strInputList.Substring(iPosition);
                 if (strParameterString.IndexOf(m_strSeperator, 0, strParameterString.Length) != -1)
                 {
                     // Here the whole separator string is searched for, unlike the split by
@@ -38,8 +39,7 @@ namespace SDKOCPrintGUI.Classes
                     strParameterString                    = strParameterString.Substring(0, strParameterString.IndexOf(m_strSeperator, 0));
                 }
                 arrName                    = (strParameterString).Split(new char[] {'='});
-                // Takes the text after the last '='; a match with no '=' returns the matched text
-                // itself.
+                // Takes the text after the last '='.
                 return_string                    = arrName[arrName.Length - 1];
             }
             return return_string;

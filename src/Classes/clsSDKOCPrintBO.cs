@@ -187,14 +187,14 @@ namespace SDKOCPrintGUI.Classes
 		}
 
 		/// <summary>
-		/// An asynchronizer error still advances to the next module. The error is reported only
-		/// when this was the last module and a scan-completed handler exists.
+		/// An asynchronizer error is reported, and the scan still advances to the next module.
 		/// </summary>
 		private  void m_Async_OnError(string oMsg)
 		{
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| m_Async_OnError::Begin");
 			try
 			{
+				m_PrintManager.ReportError("Asynchronizer error:" + oMsg);
 				//Start Async function for next module if scan is not finished.
 				if (startGetNextModuleInfo() == false) 
 				{	
@@ -203,7 +203,6 @@ namespace SDKOCPrintGUI.Classes
 					if (m_OnScanCompleted != null) 
 					{
 						//Pass call to calling class.
-						m_PrintManager.ReportError("Asynchronizer error:" + oMsg);
 						m_OnScanCompleted();
 					}
 				}
@@ -393,6 +392,7 @@ namespace SDKOCPrintGUI.Classes
 		/// a later match overwrites an earlier one, so the last match wins. Returns null when none
 		/// match.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		private XmlNode GetCatalogEntry(string strModuleId)
 		{
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| GetCatalogEntry::Begin strModuleId = " + strModuleId);
@@ -475,6 +475,7 @@ namespace SDKOCPrintGUI.Classes
 		/// strModuleId is changed to the id of the stored catalog's first entry when the match is
 		/// found through a PrintCatalog root.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		private string ChangePrintCatalogEntry(ref string strModuleId, string XMLString)
 		{
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| ChangePrintCatalogEntry::Begin strModuleId = " + strModuleId);
@@ -579,8 +580,9 @@ namespace SDKOCPrintGUI.Classes
 															if (m_XMLCatalogEntry != XMLString)
 															{
 																Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| ChangePrintCatalogEntry\t old XmlData != new XMLString");
-																// RemoveAt and Insert are separate locked calls, so
-																// another thread can observe the list one element
+																// RemoveAt and Insert are separate locked calls; the
+																// methods that read or rewrite the stored catalogs
+																// are synchronized, so none sees the list one element
 																// short between them.
 																m_ModulesXmlData.RemoveAt(i);
 																m_ModulesXmlData.Insert(i,XMLString);
@@ -639,6 +641,7 @@ namespace SDKOCPrintGUI.Classes
 		/// This depends on m_ModulesXmlData and m_Modules sharing indexes. Returns null when
 		/// nothing matches.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		private SDKOCPRINTTYPELIBLib.ISDKOCModulePrint GetModuleInterface(string strModuleId)
 		{
 			SDKOCPRINTTYPELIBLib.ISDKOCModulePrint RefModule = null;
@@ -722,8 +725,10 @@ namespace SDKOCPrintGUI.Classes
 		/// <summary>
 		/// Writes the new status into every stored catalog entry whose id matches, and synchronises
 		/// the catalog. Each successfully parsed catalog is written back to the same index, even
-		/// when nothing in it matched.
+		/// when nothing in it matched. Synchronized, like the other methods that read or rewrite
+		/// the stored catalogs, so concurrent callbacks do not overwrite each other's updates.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		private void SetNodeStatus(string strModuleId, SDKOCPRINTTYPELIBLib.enumModuleStatus eModuleStatus)
 		{
 			Logging.LogHelper.AddLog("..SDKOCPrintGUI \t| clsSDKOCPrintBO.SetNodeStatus::Begin");
@@ -752,9 +757,14 @@ namespace SDKOCPrintGUI.Classes
 							{
 								root = xmlDoc.DocumentElement;
 
-								// Only direct children of the document element are checked, so
-								// entries under a PrintCatalog's first child are not matched here.
-								XmlNodeList xmlList = root.ChildNodes;
+								// The direct children of the catalog's entry are checked; a
+								// PrintCatalog root holds that entry as its first child.
+								XmlNode entry = root;
+								if (root.Name == "PrintCatalog")
+								{
+									entry = root.FirstChild;
+								}
+								XmlNodeList xmlList = entry.ChildNodes;
 								for(int j = 0; j<xmlList.Count; j++)
 								{
 									XmlNode Child = xmlList.Item(j);
@@ -774,7 +784,7 @@ namespace SDKOCPrintGUI.Classes
 													Logging.LogHelper.AddLog("..SDKOCPrintGUI \t| clsSDKOCPrintBO.SetNodeStatus " + strModuleId + " == " + str);
 													//Set the staus into the XmlString
 													Child["ModuleStatus"].SetAttribute("Status", strstr);
-													m_SDKXml.SynchPrintCtalogEntry((Data.EnumStatusType)eModuleStatus, ref root);
+													m_SDKXml.SynchPrintCtalogEntry((Data.EnumStatusType)eModuleStatus, ref entry);
 												}
 											}
 											else if (Child.Name == "PrintCatalogEntry")
@@ -785,7 +795,7 @@ namespace SDKOCPrintGUI.Classes
 													Logging.LogHelper.AddLog("..SDKOCPrintGUI \t| clsSDKOCPrintBO.SetNodeStatus " + strModuleId + " == " + str);
 													//Set the staus into the XmlString
 													Child.FirstChild["ModuleStatus"].SetAttribute("Status", strstr);
-													m_SDKXml.SynchPrintCtalogEntry((Data.EnumStatusType)eModuleStatus, ref root);
+													m_SDKXml.SynchPrintCtalogEntry((Data.EnumStatusType)eModuleStatus, ref entry);
 												}
 											}
 										}
@@ -1202,8 +1212,12 @@ namespace SDKOCPrintGUI.Classes
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| RefreshPrintCatalogChanges::begin m_CatalogChangeRequest = " + m_CatalogChangeRequest.Count.ToString());
 			if (m_CatalogChangeRequest != null)
 			{
-				object[] requests = m_CatalogChangeRequest.ToArray();
-				m_CatalogChangeRequest.Clear();
+				object[] requests;
+				lock (m_CatalogChangeLock)
+				{
+					requests = m_CatalogChangeRequest.ToArray();
+					m_CatalogChangeRequest.Clear();
+				}
 				for (; i<requests.Length ; i++)
 				{
 					object[] arg;
@@ -1387,6 +1401,7 @@ namespace SDKOCPrintGUI.Classes
 		/// tag when root is null. The catalog at index i is paired with m_Modules[i]. A missing
 		/// interface is reported, but the node is still added.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void GetModulesTree(ref TreeNode root)
 		{
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| GetModulesTree::begin");
@@ -1851,11 +1866,14 @@ namespace SDKOCPrintGUI.Classes
 			// invoked without a null check.
 			if (  (m_IsPrinting() == true) || (m_OnCreateTreeFinish() == true) )
 			{
-                if (m_CatalogChangeRequest != null)
+				lock (m_CatalogChangeLock)
 				{
-					// This path adds without the lock and without the duplicate check, so the same
-					// id can be queued more than once here.
-					m_CatalogChangeRequest.Add(arg);
+					if (m_CatalogChangeRequest != null)
+					{
+						// This path adds without the duplicate check, so the same id can be queued
+						// more than once here.
+						m_CatalogChangeRequest.Add(arg);
+					}
 				}
 			}
 			else
@@ -1886,11 +1904,11 @@ namespace SDKOCPrintGUI.Classes
 						}
 						iCatalogChange = m_CatalogChangeRequest.Count;
 					}
-				}
-
-				lock (m_CatalogChangedFinishedLock)
-				{
-					bOnExecFinish = m_bOnPrintCatalogChangedFinished;
+					// Read under the queue lock, where the worker also decides to finish.
+					lock (m_CatalogChangedFinishedLock)
+					{
+						bOnExecFinish = m_bOnPrintCatalogChangedFinished;
+					}
 				}
 
 				if (bElementExists == false)
@@ -1993,6 +2011,15 @@ namespace SDKOCPrintGUI.Classes
 					if (m_CatalogChangeRequest != null)
 					{
 						iCatalogChange = m_CatalogChangeRequest.Count;
+						// The worker finishes under the queue lock, so a request queued after this
+						// point finds the flag set and starts a new worker.
+						if (iCatalogChange == 0)
+						{
+							lock (m_CatalogChangedFinishedLock)
+							{
+								m_bOnPrintCatalogChangedFinished = true;
+							}
+						}
 					}
 					else
 					{
@@ -2005,10 +2032,6 @@ namespace SDKOCPrintGUI.Classes
 			}
 			while (iCatalogChange != 0);
 
-			lock (m_CatalogChangedFinishedLock)
-			{
-				m_bOnPrintCatalogChangedFinished = true;
-			}
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| PrintCatalogChanged::End");
 		}
 
