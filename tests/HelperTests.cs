@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using System.Threading.Tasks;
+using System.Threading;
 using Microsoft.Win32;
 using SDKOCPrintGUI.Classes;
 using SDKOCPrintGUI.Classes.PDFConverter;
@@ -57,9 +57,12 @@ namespace SDKOCPrintGUI.Tests
 			// More output than a pipe buffer holds.
 			string chatty = Path.Combine(dir, "chatty.ps");
 			File.WriteAllText(chatty, "%!PS\n1 1 30000 { = } for showpage\n");
-			Task<bool> run = Task.Run(delegate { string o; return converter.convertPsToPDF(chatty, Path.Combine(dir, "chatty.pdf"), out o); });
-			Assert.True(run.Wait(60000), "converter finished");
-			Assert.True(run.Result);
+			bool converted = false;
+			Thread run = new Thread(delegate() { string o; converted = converter.convertPsToPDF(chatty, Path.Combine(dir, "chatty.pdf"), out o); });
+			run.IsBackground = true;
+			run.Start();
+			Assert.True(run.Join(60000), "converter finished");
+			Assert.True(converted);
 
 			Assert.False(converter.convertPsToPDF(Path.Combine(dir, "missing.ps"), Path.Combine(dir, "none.pdf"), out output));
 			Assert.Contains("undefinedfilename", output);
