@@ -16,10 +16,9 @@ namespace SDKOCPrintGUI.Classes
         {
             this.m_strInputList = strInputList;
             this.m_strSeperator = strSeperator;
-            string[] arrElements  = null;
             // Each character of the separator counts as a delimiter for the element count.
-            arrElements                    = m_strInputList.Split(m_strSeperator.ToCharArray());
-            m_iNumberOfElements                    = arrElements.Length;
+            string[] arrElements = m_strInputList.Split(m_strSeperator.ToCharArray());
+            m_iNumberOfElements = arrElements.Length;
         }
 
         public string GetNamedParameter(string strParameter)
@@ -30,17 +29,16 @@ namespace SDKOCPrintGUI.Classes
             int iPosition = (m_strSeperator + m_strInputList).IndexOf(m_strSeperator + strParameter + "=");
             if (iPosition != -1)
             {
-                string[] arrName  = null;
-                string strParameterString                    = m_strInputList.Substring(iPosition);
+                string strParameterString = m_strInputList.Substring(iPosition);
                 if (strParameterString.IndexOf(m_strSeperator, 0, strParameterString.Length) != -1)
                 {
                     // Here the whole separator string is searched for, unlike the split by
                     // characters in the constructor.
-                    strParameterString                    = strParameterString.Substring(0, strParameterString.IndexOf(m_strSeperator, 0));
+                    strParameterString = strParameterString.Substring(0, strParameterString.IndexOf(m_strSeperator, 0));
                 }
-                arrName                    = (strParameterString).Split(new char[] {'='});
+                string[] arrName = strParameterString.Split(new char[] {'='});
                 // Takes the text after the last '='.
-                return_string                    = arrName[arrName.Length - 1];
+                return_string = arrName[arrName.Length - 1];
             }
             return return_string;
         }

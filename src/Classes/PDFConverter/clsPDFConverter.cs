@@ -72,11 +72,11 @@ namespace SDKOCPrintGUI.Classes.PDFConverter
         public bool runMerge(string input, out string StdOutStream)
         {
             StdOutStream = string.Empty;
-            string args                    = c_sOptionsMergePS;
+            string args = c_sOptionsMergePS;
             
-            args                    = args.Replace("{in}", input);
-            args                    = args.Replace("{lib}", m_gsPathLib);
-            args                    = args.Replace("{fonts}", m_gsPathFont);
+            args = args.Replace("{in}", input);
+            args = args.Replace("{lib}", m_gsPathLib);
+            args = args.Replace("{fonts}", m_gsPathFont);
 
             bool bSuccess = this.runProcess(args,  m_ApplPdftopsApp, out StdOutStream);
 
@@ -85,21 +85,21 @@ namespace SDKOCPrintGUI.Classes.PDFConverter
 
         private bool runConvert(string input, string output, string cmd, bool bPDF2PS, out string StdOutStream)
         {
-            StdOutStream              = string.Empty;
-            string args                    = string.Empty;
+            StdOutStream = string.Empty;
+            string args = string.Empty;
             if (bPDF2PS == true)
             {
-                args                    = c_sOptionsPDF2PS;
+                args = c_sOptionsPDF2PS;
             }
             else
             {
-                args                    = c_sOptionsPS2PDF;
+                args = c_sOptionsPS2PDF;
             }
-            args                    = args.Replace("{in}", input);
+            args = args.Replace("{in}", input);
             // Quotes are stripped because the template already puts quotes around {out}.
-            args                    = args.Replace("{out}", output == null ? null : output.Replace("\"", ""));
-            args                    = args.Replace("{lib}", m_gsPathLib);
-            args                    = args.Replace("{fonts}", m_gsPathFont);
+            args = args.Replace("{out}", output == null ? null : output.Replace("\"", ""));
+            args = args.Replace("{lib}", m_gsPathLib);
+            args = args.Replace("{fonts}", m_gsPathFont);
 
             bool bSuccess = this.runProcess(args, cmd, out StdOutStream);
             
@@ -114,53 +114,53 @@ namespace SDKOCPrintGUI.Classes.PDFConverter
         /// </summary>
         private bool runProcess(string args, string cmd, out string StdOutStream)
         {
-            StdOutStream              = string.Empty;
-            bool bSuccess              = false;
+            StdOutStream = string.Empty;
+            bool bSuccess = false;
             try 
             {
                 System.Diagnostics.Process process = new System.Diagnostics.Process();
 
-                process.StartInfo.FileName                    = cmd;
-                process.StartInfo.WindowStyle                    = System.Diagnostics.ProcessWindowStyle.Hidden;
-                process.StartInfo.CreateNoWindow                    = true;
-                process.StartInfo.Arguments                    = args;
-                process.StartInfo.UseShellExecute                    = false;
-                process.StartInfo.RedirectStandardOutput                    = true;
-                process.StartInfo.RedirectStandardError                    = true;
-                process.StartInfo.WorkingDirectory                    = m_gsPathBin;
+                process.StartInfo.FileName = cmd;
+                process.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+                process.StartInfo.CreateNoWindow = true;
+                process.StartInfo.Arguments = args;
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.RedirectStandardOutput = true;
+                process.StartInfo.RedirectStandardError = true;
+                process.StartInfo.WorkingDirectory = m_gsPathBin;
                
                 // Start returns false if no new process was started; the exit code check below
                 // decides the result once it has run.
-                bSuccess                   = process.Start();
+                bSuccess = process.Start();
                 // Both streams are read while the process runs, stderr on another thread, so the
                 // converter never blocks on a full pipe buffer.
                 System.Threading.Tasks.Task<string> StdErrTask = process.StandardError.ReadToEndAsync();
-                StdOutStream                    = process.StandardOutput.ReadToEnd();
+                StdOutStream = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
 
-                string StdErrStream                    = StdErrTask.Result;
+                string StdErrStream = StdErrTask.Result;
 
                 if (process.ExitCode != 0) 
                 {
-                    bSuccess                    = false;
+                    bSuccess = false;
                 }
 
                 // On failure, stderr is added to stdout so the caller gets one message.
                 if (bSuccess == false)
                 {
-                    StdOutStream                   += "\n";
-                    StdOutStream                   += StdErrStream;
+                    StdOutStream += "\n";
+                    StdOutStream += StdErrStream;
                 }
                 process.Close();
-                process                    = null;
+                process = null;
             }
 
             catch (Exception e) 
             {
-                 // Exceptions, such as a missing executable, are reported as text and a false
-                 // result.
-                 StdOutStream                   += e.Message;
-                 bSuccess                    = false;
+                // Exceptions, such as a missing executable, are reported as text and a false
+                // result.
+                StdOutStream += e.Message;
+                bSuccess = false;
             }
 
             return bSuccess;
