@@ -91,7 +91,6 @@ namespace SDKOCPrintGUI.Controls
 
 
             TrMain.KeyDown += new KeyEventHandler(TrMain_KeyDown);
-            Label lb = new Label();
 
             this._bChecking = false;
         }
@@ -251,7 +250,7 @@ namespace SDKOCPrintGUI.Controls
                 {
                     // Only enabled icons (indexes 0 to 2) toggle; clicks on disabled icons are
                     // ignored.
-                    if (node.ImageIndex < 3)
+                    if (node.ImageIndex < c_idxDisabledEmpty)
                     {
                         if (OnSelectionChanged != null)
                         {
@@ -289,7 +288,7 @@ namespace SDKOCPrintGUI.Controls
                 {
                     TreeNode current = TrMain.SelectedNode;
                     // As with a click, only enabled icons (indexes 0 to 2) toggle.
-                    if (current != null && current.ImageIndex < 3)
+                    if (current != null && current.ImageIndex < c_idxDisabledEmpty)
                     {
                         if (OnSelectionChanged != null)
                         {
@@ -376,7 +375,7 @@ namespace SDKOCPrintGUI.Controls
         /// </summary>
         private void updateIcons(TreeNode node)
         {
-            int bOffset = c_idxEmpty;
+            int iOffset = c_idxEmpty;
             SDKOCPrintGUI.Classes.clsXMLCatalogEntry val = null;
             try
             {
@@ -387,7 +386,7 @@ namespace SDKOCPrintGUI.Controls
             {
                 if (!val.Enabled)
                 {
-                    bOffset = c_idxDisabledEmpty;
+                    iOffset = c_idxDisabledEmpty;
                 }
             }
 
@@ -395,45 +394,45 @@ namespace SDKOCPrintGUI.Controls
             {
                 if (!node.Checked)
                 {
-                    node.ImageIndex = bOffset;
-                    node.SelectedImageIndex = bOffset;
+                    node.ImageIndex = iOffset;
+                    node.SelectedImageIndex = iOffset;
                     return;
                 }
                 else
                 {
-                    node.ImageIndex = bOffset + 1;
-                    node.SelectedImageIndex = bOffset + 1;
+                    node.ImageIndex = iOffset + c_idxChecked;
+                    node.SelectedImageIndex = iOffset + c_idxChecked;
                     return;
                 }
             }
             else
             {
-                int idxEmpty = 0;
-                int idxChecked = 0;
+                int iEmptyChilds = 0;
+                int iCheckedChilds = 0;
                 foreach (TreeNode child in node.Nodes)
                 {
                     // An unset index (-1) also counts as empty.
                     if (child.ImageIndex <= c_idxEmpty || child.ImageIndex == c_idxDisabledEmpty)
                     {
-                        idxEmpty++;
+                        iEmptyChilds++;
                     }
 
                     if (child.ImageIndex == c_idxChecked || child.ImageIndex == c_idxDisabledChecked)
                     {
-                        idxChecked++;
+                        iCheckedChilds++;
                     }
                 }
-                node.ImageIndex = bOffset + 2;
-                node.SelectedImageIndex = bOffset + 2;
-                if (idxChecked == node.Nodes.Count)
+                node.ImageIndex = iOffset + c_idxGray;
+                node.SelectedImageIndex = iOffset + c_idxGray;
+                if (iCheckedChilds == node.Nodes.Count)
                 {
-                    node.ImageIndex = bOffset + 1;
-                    node.SelectedImageIndex = bOffset + 1;
+                    node.ImageIndex = iOffset + c_idxChecked;
+                    node.SelectedImageIndex = iOffset + c_idxChecked;
                 }
-                if (idxEmpty == node.Nodes.Count)
+                if (iEmptyChilds == node.Nodes.Count)
                 {
-                    node.ImageIndex = bOffset + 0;
-                    node.SelectedImageIndex = bOffset + 0;
+                    node.ImageIndex = iOffset + c_idxEmpty;
+                    node.SelectedImageIndex = iOffset + c_idxEmpty;
                 }
             }
         }
@@ -462,16 +461,16 @@ namespace SDKOCPrintGUI.Controls
                 TreeNode parentNode = nodeRoot.Parent;
                 if (parentNode != null)
                 {
-                    bool b1 = false;
+                    bool bAnyChildChecked = false;
                     foreach (TreeNode _node in parentNode.Nodes)
                     {
                         if (_node.Checked)
                         {
-                            b1 = true;
+                            bAnyChildChecked = true;
                         }
                     }
 
-                    if (b1)
+                    if (bAnyChildChecked)
                     {
                         parentNode.Checked = true;
                         checkParents(parentNode, true);
@@ -501,8 +500,7 @@ namespace SDKOCPrintGUI.Controls
                 foreach (TreeNode node in nodeRoot.Nodes)
                 {
                     bool bClick = true;
-                    SDKOCPrintGUI.Classes.clsXMLCatalogEntry val = null;
-                    val = (SDKOCPrintGUI.Classes.clsXMLCatalogEntry)node.Tag;
+                    SDKOCPrintGUI.Classes.clsXMLCatalogEntry val = (SDKOCPrintGUI.Classes.clsXMLCatalogEntry)node.Tag;
                     if (val != null)
                     {
                         if (!val.Enabled)
