@@ -354,7 +354,7 @@ namespace SDKOCPrintGUI.Classes
             // Matches on ModuleData.id, not on the name field.
             for (int i = 0; i < CatalogEntries.Count; i++)
             {
-                catEntry = (clsXMLCatalogEntry)(CatalogEntries[i]);
+                catEntry = (clsXMLCatalogEntry)CatalogEntries[i];
                 if (catEntry.PrintData.ModuleData.id == name)
                 {
                     break;
@@ -379,7 +379,7 @@ namespace SDKOCPrintGUI.Classes
             // Walks up from the given node, so the nearest module owner wins.
             while (node != null)
             {
-                clsXMLCatalogEntry entry = ((clsXMLCatalogEntry)(node.Tag));
+                clsXMLCatalogEntry entry = (clsXMLCatalogEntry)node.Tag;
                 if (entry != null)
                 {
                     m = entry.ModulePrint;
@@ -417,23 +417,23 @@ namespace SDKOCPrintGUI.Classes
                 isPrintable = System.Xml.XmlConvert.ToBoolean(clsXml.GetAttribute(node, "isPrintable", "false"));
 
                 // process default printing settings
-                XmlNode trueNode = clsXml.GetNode("PrintData", node);
-                if (trueNode != null)
+                XmlNode printDataNode = clsXml.GetNode("PrintData", node);
+                if (printDataNode != null)
                 {
-                    PrintData.colorPrint = System.Xml.XmlConvert.ToBoolean(clsXml.GetAttribute(trueNode, "colorPrint", "false"));
-                    PrintData.OCXProgId = clsXml.GetAttribute(trueNode, "ocxProgID", "");
-                    PrintData.ExternalPrintEngine = clsXml.GetAttribute(trueNode, "externalPrintEngine", "");
+                    PrintData.colorPrint = System.Xml.XmlConvert.ToBoolean(clsXml.GetAttribute(printDataNode, "colorPrint", "false"));
+                    PrintData.OCXProgId = clsXml.GetAttribute(printDataNode, "ocxProgID", "");
+                    PrintData.ExternalPrintEngine = clsXml.GetAttribute(printDataNode, "externalPrintEngine", "");
 
                     PrintData.orientation = enumOrinentationType.portrait;
-                    if (clsXml.GetAttribute(trueNode, "orientation", "portrait") == "landscape")
+                    if (clsXml.GetAttribute(printDataNode, "orientation", "portrait") == "landscape")
                     {
                         PrintData.orientation = enumOrinentationType.landscape;
                     }
 
                     // ModuleData 
-                    XmlNodeList trueChildNodes = clsXml.GetNodes("ModuleData", trueNode);
-                    XmlNode statusNode = clsXml.GetNode("ModuleStatus", trueNode);
-                    if (trueChildNodes != null)
+                    XmlNodeList moduleDataNodes = clsXml.GetNodes("ModuleData", printDataNode);
+                    XmlNode statusNode = clsXml.GetNode("ModuleStatus", printDataNode);
+                    if (moduleDataNodes != null)
                     {
                         // When there are several ModuleData elements, each one overwrites the
                         // last, so the last one wins.
@@ -442,15 +442,15 @@ namespace SDKOCPrintGUI.Classes
                         PrintData.ModuleData.displayInterfacePtr = "";
 
 
-                        for (int i = 0; i < trueChildNodes.Count; i++)
+                        for (int i = 0; i < moduleDataNodes.Count; i++)
                         {
-                            XmlNode newNode = trueChildNodes[i];
+                            XmlNode moduleDataNode = moduleDataNodes[i];
 
-                            if (newNode != null)
+                            if (moduleDataNode != null)
                             {
-                                PrintData.ModuleData.moduleData = clsXml.GetAttribute(newNode, "moduleData", "");
-                                PrintData.ModuleData.id = clsXml.GetAttribute(newNode, "id", "");
-                                PrintData.ModuleData.displayInterfacePtr = clsXml.GetAttribute(newNode, "displayInterfacePtr", "");
+                                PrintData.ModuleData.moduleData = clsXml.GetAttribute(moduleDataNode, "moduleData", "");
+                                PrintData.ModuleData.id = clsXml.GetAttribute(moduleDataNode, "id", "");
+                                PrintData.ModuleData.displayInterfacePtr = clsXml.GetAttribute(moduleDataNode, "displayInterfacePtr", "");
                             }
                         }
 
@@ -471,10 +471,9 @@ namespace SDKOCPrintGUI.Classes
                     }
                 }
 
-                XmlNodeList nodeList;
                 // Only direct PrintCatalogEntry children are read; each one recurses through its
                 // own constructor.
-                nodeList = node.SelectNodes("PrintCatalogEntry");
+                XmlNodeList nodeList = node.SelectNodes("PrintCatalogEntry");
 
                 if (nodeList != null)
                 {
@@ -493,7 +492,7 @@ namespace SDKOCPrintGUI.Classes
         /// </summary>
         [System.ComponentModel.DefaultValue(enumOrinentationType.portrait)]
         [System.ComponentModel.Category("Paper settings")]
-        public enumOrinentationType  PaperOrientation
+        public enumOrinentationType PaperOrientation
         {
             get { return PrintData.orientation;  }
             set { PrintData.orientation = value; }
