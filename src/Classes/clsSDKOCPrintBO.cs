@@ -576,8 +576,8 @@ namespace SDKOCPrintGUI.Classes
 														
 														if (strModuleId == sModule)
 														{
-															string m_XMLCatalogEntry = m_ModulesXmlData.GetXMLDataAsString(i);
-															if (m_XMLCatalogEntry != XMLString)
+															string strXMLCatalogEntry = m_ModulesXmlData.GetXMLDataAsString(i);
+															if (strXMLCatalogEntry != XMLString)
 															{
 																Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| ChangePrintCatalogEntry\t old XmlData != new XMLString");
 																// RemoveAt and Insert are separate locked calls; the
@@ -646,19 +646,19 @@ namespace SDKOCPrintGUI.Classes
 		{
 			SDKOCPRINTTYPELIBLib.ISDKOCModulePrint RefModule = null;
 			XmlDocument xmlDoc=null;
-			clsXml m_SDKXml = new clsXml();
-			string m_XMLCatalogEntry = "";
+			clsXml xmlSDKXml = new clsXml();
+			string strXMLCatalogEntry = "";
 			for (int i = 0; i < m_ModulesXmlData.Count; i++)
 			{
 				XmlNode root=null;
 				try
 				{
-					m_XMLCatalogEntry = m_ModulesXmlData.GetXMLDataAsString(i);
-					if (m_XMLCatalogEntry != "")
+					strXMLCatalogEntry = m_ModulesXmlData.GetXMLDataAsString(i);
+					if (strXMLCatalogEntry != "")
 					{
-						if (m_SDKXml.LoadValidateXml("SDKOCPrintGUI.Resources.XMLPrintCatalog.xsd", m_XMLCatalogEntry, clsXml.enumXmlLoadingType.XmlAsText))
+						if (xmlSDKXml.LoadValidateXml("SDKOCPrintGUI.Resources.XMLPrintCatalog.xsd", strXMLCatalogEntry, clsXml.enumXmlLoadingType.XmlAsText))
 						{
-							xmlDoc = clsXml.CreateXmlDoc(m_SDKXml.ResourceXmlFile);
+							xmlDoc = clsXml.CreateXmlDoc(xmlSDKXml.ResourceXmlFile);
 							root = xmlDoc.DocumentElement;
 
 							XmlNodeList xmlList = root.ChildNodes;
@@ -732,8 +732,8 @@ namespace SDKOCPrintGUI.Classes
 		private void SetNodeStatus(string strModuleId, SDKOCPRINTTYPELIBLib.enumModuleStatus eModuleStatus)
 		{
 			Logging.LogHelper.AddLog("..SDKOCPrintGUI \t| clsSDKOCPrintBO.SetNodeStatus::Begin");
-			clsXml m_SDKXml = new clsXml();
-			string m_strTestXMLCatalogEntry;
+			clsXml xmlSDKXml = new clsXml();
+			string strTestXMLCatalogEntry;
 			XmlDocument xmlDoc=null;//original XMLCatalogEntry for a module
 			
 			Logging.LogHelper.AddLog("..SDKOCPrintGUI \t| clsSDKOCPrintBO.SetNodeStatus m_ModulesXmlData.Count = " + m_ModulesXmlData.Count.ToString());
@@ -745,13 +745,13 @@ namespace SDKOCPrintGUI.Classes
 				xmlDoc=null;
 				try
 				{
-					m_strTestXMLCatalogEntry = m_ModulesXmlData.GetXMLDataAsString(i);
-					if (m_strTestXMLCatalogEntry != "")
+					strTestXMLCatalogEntry = m_ModulesXmlData.GetXMLDataAsString(i);
+					if (strTestXMLCatalogEntry != "")
 					{
-						Logging.LogHelper.AddLog("..SDKOCPrintGUI \t| clsSDKOCPrintBO.SetNodeStatus xmlCatalogEntry = " + m_strTestXMLCatalogEntry);
-						if (m_SDKXml.LoadValidateXml("SDKOCPrintGUI.Resources.XMLPrintCatalog.xsd", m_strTestXMLCatalogEntry, clsXml.enumXmlLoadingType.XmlAsText))
+						Logging.LogHelper.AddLog("..SDKOCPrintGUI \t| clsSDKOCPrintBO.SetNodeStatus xmlCatalogEntry = " + strTestXMLCatalogEntry);
+						if (xmlSDKXml.LoadValidateXml("SDKOCPrintGUI.Resources.XMLPrintCatalog.xsd", strTestXMLCatalogEntry, clsXml.enumXmlLoadingType.XmlAsText))
 						{
-							xmlDoc = clsXml.CreateXmlDoc(m_SDKXml.ResourceXmlFile);
+							xmlDoc = clsXml.CreateXmlDoc(xmlSDKXml.ResourceXmlFile);
 							
 							if (xmlDoc != null)
 							{
@@ -784,7 +784,7 @@ namespace SDKOCPrintGUI.Classes
 													Logging.LogHelper.AddLog("..SDKOCPrintGUI \t| clsSDKOCPrintBO.SetNodeStatus " + strModuleId + " == " + str);
 													//Set the staus into the XmlString
 													Child["ModuleStatus"].SetAttribute("Status", strstr);
-													m_SDKXml.SynchPrintCtalogEntry((Data.EnumStatusType)eModuleStatus, ref entry);
+													xmlSDKXml.SynchPrintCtalogEntry((Data.EnumStatusType)eModuleStatus, ref entry);
 												}
 											}
 											else if (Child.Name == "PrintCatalogEntry")
@@ -795,7 +795,7 @@ namespace SDKOCPrintGUI.Classes
 													Logging.LogHelper.AddLog("..SDKOCPrintGUI \t| clsSDKOCPrintBO.SetNodeStatus " + strModuleId + " == " + str);
 													//Set the staus into the XmlString
 													Child.FirstChild["ModuleStatus"].SetAttribute("Status", strstr);
-													m_SDKXml.SynchPrintCtalogEntry((Data.EnumStatusType)eModuleStatus, ref entry);
+													xmlSDKXml.SynchPrintCtalogEntry((Data.EnumStatusType)eModuleStatus, ref entry);
 												}
 											}
 										}
@@ -835,8 +835,8 @@ namespace SDKOCPrintGUI.Classes
 					}
 				}
 			}
-			m_SDKXml.Destroy();
-			m_SDKXml=null;
+			xmlSDKXml.Destroy();
+			xmlSDKXml=null;
 		}
 
 
@@ -944,7 +944,7 @@ namespace SDKOCPrintGUI.Classes
 		private bool startGetNextModuleInfo()
 		{
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| startGetNextModuleInfo::Begin");
-			bool m_bStarted = false;
+			bool bStarted = false;
 			if ( (m_Async != null) && (m_AsyncWorkArea != null) )
 			{
 				bool bNext = false;
@@ -957,7 +957,7 @@ namespace SDKOCPrintGUI.Classes
 				catch(Exception exc3)
 				{
 					Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| startGetNextModuleInfo.Exception = " + exc3.Message);
-					return m_bStarted;
+					return bStarted;
 				}
 				if(bNext)
 				{
@@ -967,7 +967,7 @@ namespace SDKOCPrintGUI.Classes
 					m_iCurrIndex = m_iCurrIndex + 1;
 					// Only the index is passed as an argument, so getModuleInfo reads the module
 					// from m_Modules itself.
-					m_bStarted = m_Async.StartAsyncMethod(m_AsyncWorkArea, oArg, null,  "ScanAllPrintModules");
+					bStarted = m_Async.StartAsyncMethod(m_AsyncWorkArea, oArg, null,  "ScanAllPrintModules");
 				}
 				else
 				{
@@ -984,7 +984,7 @@ namespace SDKOCPrintGUI.Classes
 						// Reset is required because the enumerator is already past the end.
 						// Without it, the second pass would start with no modules.
 						m_enumModules.Reset();
-						m_bStarted = startGetNextModuleInfo();
+						bStarted = startGetNextModuleInfo();
 					}
 					Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| startGetNextModuleInfo -> else m_enumModules.MoveNext()");
 				}
@@ -1001,7 +1001,7 @@ namespace SDKOCPrintGUI.Classes
 				}
 			}
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| startGetNextModuleInfo::End");
-			return m_bStarted;
+			return bStarted;
 		}
 
 		/// <summary>
@@ -1072,42 +1072,42 @@ namespace SDKOCPrintGUI.Classes
 		public TreeNode parceXmlCatalogEntry(	XmlNode XMLCatalogEntry, 
 												SDKOCPRINTTYPELIBLib.ISDKOCModulePrint modulePrint)
 		{
-			TreeNode m_Node = null;
+			TreeNode treeNode = null;
 			TreeNode childNode = null;
-			clsXMLCatalogEntry m_XMLCatalogEntry = null;
-			clsXMLCatalogEntry m_XMLChildEntry = null;
-			clsXMLCatalogEntry m_TreeNodeEntry = null;
-			m_XMLCatalogEntry = new clsXMLCatalogEntry(XMLCatalogEntry);
+			clsXMLCatalogEntry parsedEntry = null;
+			clsXMLCatalogEntry childEntry = null;
+			clsXMLCatalogEntry treeNodeEntry = null;
+			parsedEntry = new clsXMLCatalogEntry(XMLCatalogEntry);
 
-			if (m_XMLCatalogEntry != null)
+			if (parsedEntry != null)
 			{
-				if (m_XMLCatalogEntry.description != "")
+				if (parsedEntry.description != "")
 				{
-					m_Node = new TreeNode(m_XMLCatalogEntry.description);
+					treeNode = new TreeNode(parsedEntry.description);
 				}
 				else
 				{
-					m_Node = new TreeNode(LocHelper.GetString("Label.Unknown"));
+					treeNode = new TreeNode(LocHelper.GetString("Label.Unknown"));
 				}
-				if (m_Node != null)
+				if (treeNode != null)
 				{
 					//fill tag and property, we have to copy it to get a copy.
-					m_TreeNodeEntry = new clsXMLCatalogEntry(ref m_XMLCatalogEntry);
+					treeNodeEntry = new clsXMLCatalogEntry(ref parsedEntry);
 					TreeNode Dummy = new TreeNode("temp");
 					
 					//pass PrintInterface to fill node tag.
-					m_TreeNodeEntry.ModulePrint = modulePrint;
+					treeNodeEntry.ModulePrint = modulePrint;
 					
 					// Dummy is a throwaway node. This call only refreshes the definition stored in
 					// the copy.
-					m_TreeNodeEntry.RefreshXMLDefinition(ref Dummy, false);
+					treeNodeEntry.RefreshXMLDefinition(ref Dummy, false);
 					//Write fresh created clsXMLCatalogEntry into Tag.
-					m_Node.Tag = m_TreeNodeEntry;
+					treeNode.Tag = treeNodeEntry;
 					
-					for (int i=0; i< m_XMLCatalogEntry.CatalogEntries.Count; i++)
+					for (int i=0; i< parsedEntry.CatalogEntries.Count; i++)
 					{
-						m_XMLChildEntry = (clsXMLCatalogEntry)m_XMLCatalogEntry.CatalogEntries[i];
-						if (m_XMLChildEntry != null)
+						childEntry = (clsXMLCatalogEntry)parsedEntry.CatalogEntries[i];
+						if (childEntry != null)
 						{
 							
 							//create tree sub-node
@@ -1115,8 +1115,7 @@ namespace SDKOCPrintGUI.Classes
 							try
 							{
 								XmlNode CatalogEntry;
-								XmlDocument xmlTempDoc = null;
-								xmlTempDoc = clsXml.CreateXmlDoc(m_XMLChildEntry.XMLDefinition);
+								XmlDocument xmlTempDoc = clsXml.CreateXmlDoc(childEntry.XMLDefinition);
 								CatalogEntry = clsXml.GetNode("PrintCatalogEntry", xmlTempDoc);
 									
 								//recursive call for child entries
@@ -1126,14 +1125,14 @@ namespace SDKOCPrintGUI.Classes
 							catch{}
 							if (childNode != null)
 							{
-								m_Node.Nodes.Add(childNode);
+								treeNode.Nodes.Add(childNode);
 							}
 						}
 					}
-					m_XMLCatalogEntry.Destroy();
+					parsedEntry.Destroy();
 				}
 			}
-			return m_Node;
+			return treeNode;
 		}
 
 		/// <summary>
@@ -1405,8 +1404,8 @@ namespace SDKOCPrintGUI.Classes
 		public void GetModulesTree(ref TreeNode root)
 		{
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| GetModulesTree::begin");
-			clsXml m_SDKXml = new clsXml();
-			string m_XMLCatalogEntry;
+			clsXml xmlSDKXml = new clsXml();
+			string strXMLCatalogEntry;
 			XmlNode xmlTempNode;
 
 			if (root == null)
@@ -1422,12 +1421,12 @@ namespace SDKOCPrintGUI.Classes
 			{
 				try
 				{
-					m_XMLCatalogEntry = m_ModulesXmlData.GetXMLDataAsString(i);
-					if (m_XMLCatalogEntry != "")
+					strXMLCatalogEntry = m_ModulesXmlData.GetXMLDataAsString(i);
+					if (strXMLCatalogEntry != "")
 					{
-						if (m_SDKXml.LoadValidateXml("SDKOCPrintGUI.Resources.XMLPrintCatalog.xsd", m_XMLCatalogEntry, clsXml.enumXmlLoadingType.XmlAsText))
+						if (xmlSDKXml.LoadValidateXml("SDKOCPrintGUI.Resources.XMLPrintCatalog.xsd", strXMLCatalogEntry, clsXml.enumXmlLoadingType.XmlAsText))
 						{
-							xmlDoc = clsXml.CreateXmlDoc(m_SDKXml.ResourceXmlFile);
+							xmlDoc = clsXml.CreateXmlDoc(xmlSDKXml.ResourceXmlFile);
 							// The namespaced query is tried first. Its absence falls back to the
 							// plain element name.
 							xmlTempNode = clsXml.GetNode("//x:PrintCatalogEntry", xmlDoc);
@@ -1462,7 +1461,7 @@ namespace SDKOCPrintGUI.Classes
 						}
 						else
 						{ //failure validate xml
-							m_PrintManager.ReportError(LocHelper.GetString("Error.XmlValidate") + "\n" + m_SDKXml.ValidationResult);
+							m_PrintManager.ReportError(LocHelper.GetString("Error.XmlValidate") + "\n" + xmlSDKXml.ValidationResult);
 						}
 					}
 					else
@@ -1475,22 +1474,22 @@ namespace SDKOCPrintGUI.Classes
 					m_PrintManager.ReportError(LocHelper.GetString("Error.XmlEmpty") + "\n" + eret7.Message);
 				}
 			}
-			m_SDKXml.Destroy();
-			m_SDKXml=null;
+			xmlSDKXml.Destroy();
+			xmlSDKXml=null;
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| GetModulesTree::end");
 		}
 
 		public void SynchronizeTreeNode(ref TreeNode node, bool bUseDefault)
 		{
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| SynchronizeTreeNode::begin");
-			clsXMLCatalogEntry m_TreeNodeEntry = (clsXMLCatalogEntry)node.Tag;
-			if (m_TreeNodeEntry != null)
+			clsXMLCatalogEntry treeNodeEntry = (clsXMLCatalogEntry)node.Tag;
+			if (treeNodeEntry != null)
 			{
 				// Without bUseDefault, neither the check state nor the selection is changed.
 				if (bUseDefault == true)
 				{
-					node.Checked = m_TreeNodeEntry.selectedDefault;
-					m_TreeNodeEntry.selectedForPrinting = m_TreeNodeEntry.selectedDefault;
+					node.Checked = treeNodeEntry.selectedDefault;
+					treeNodeEntry.selectedForPrinting = treeNodeEntry.selectedDefault;
 				}
 			}
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| SynchronizeTreeNode::end");
@@ -1584,10 +1583,10 @@ namespace SDKOCPrintGUI.Classes
 		public bool UpdateCatalogData(ref TreeNode node, string sNewVal, bool bUpdateTreeTag)
 		{
 			bool bRV = false;
-			clsXml m_SDKXml = new clsXml();
+			clsXml xmlSDKXml = new clsXml();
 			clsXMLCatalogEntry ArgEntry = (clsXMLCatalogEntry)node.Tag;
 			
-			if (m_SDKXml.LoadValidateXml("SDKOCPrintGUI.Resources.XMLPrintCatalog.xsd", sNewVal, clsXml.enumXmlLoadingType.XmlAsText))
+			if (xmlSDKXml.LoadValidateXml("SDKOCPrintGUI.Resources.XMLPrintCatalog.xsd", sNewVal, clsXml.enumXmlLoadingType.XmlAsText))
 			{
 				XmlDocument xDoc = clsXml.CreateXmlDoc(sNewVal);
 				XmlNode CatalogEntry = clsXml.GetNode("//x:PrintCatalogEntry", xDoc);
@@ -1617,10 +1616,10 @@ namespace SDKOCPrintGUI.Classes
 			}
 			else
 			{
-				m_PrintManager.ReportError(LocHelper.GetString("Error.XmlValidate") + "\n" + m_SDKXml.ValidationResult);
+				m_PrintManager.ReportError(LocHelper.GetString("Error.XmlValidate") + "\n" + xmlSDKXml.ValidationResult);
 			}
-			m_SDKXml.Destroy();
-			m_SDKXml=null;
+			xmlSDKXml.Destroy();
+			xmlSDKXml=null;
 			return bRV;
 		}
 
