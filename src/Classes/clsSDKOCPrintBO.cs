@@ -249,11 +249,10 @@ namespace SDKOCPrintGUI.Classes
 		/// description, and the entry is disabled, not printable and in StatusError. This keeps the
 		/// entry visible in the tree when its module fails.
 		/// </summary>
-		private string GetXmlEroorString(string ModuleID)
+		private string GetXmlErrorString(string ModuleID)
 		{
-			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| GetXmlEroorString::Begin");
-			string sValue = "";
-			sValue = clsXml.LoadTextResource(c_sXmlTemplateRoot);
+			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| GetXmlErrorString::Begin");
+			string sValue = clsXml.LoadTextResource(c_sXmlTemplateRoot);
 			sValue = sValue.Replace("{&PrintCatalogEntry}",	"");
 			sValue = sValue.Replace("{&enabled}",			"false");
 			sValue = sValue.Replace("{&description}",		ModuleID);
@@ -269,7 +268,7 @@ namespace SDKOCPrintGUI.Classes
 			sValue = sValue.Replace("{&id}",				"");
 			sValue = sValue.Replace("{&displayInterfacePtr}","");
 			sValue = sValue.Replace("{&Status}",			"StatusError");
-			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| GetXmlEroorString::End");
+			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| GetXmlErrorString::End");
 			return sValue;
 		}
 
@@ -291,7 +290,7 @@ namespace SDKOCPrintGUI.Classes
 					//In this case the node is the PrintCatalog entry
 					try
 					{
-						sValue = ((XmlNode)NodeCatalogEntry.Attributes["id"]).Value;
+						sValue = NodeCatalogEntry.Attributes["id"].Value;
 					}
 					catch
 					{
@@ -362,9 +361,9 @@ namespace SDKOCPrintGUI.Classes
 								// and status.
 								Child["ModuleData"].SetAttribute("id", sID + "freeze");
 								Child["ModuleStatus"].SetAttribute("Status", "StatusError");
-								((XmlNode)Child.ParentNode.Attributes["enabled"]).Value				= "false";
-								((XmlNode)Child.ParentNode.Attributes["selectedDefault"]).Value		= "false";
-								((XmlNode)Child.ParentNode.Attributes["isPrintable"]).Value			= "false";
+								Child.ParentNode.Attributes["enabled"].Value = "false";
+								Child.ParentNode.Attributes["selectedDefault"].Value = "false";
+								Child.ParentNode.Attributes["isPrintable"].Value = "false";
 							}
 							if (Child.Name == "PrintCatalogEntry")
 							{
@@ -372,9 +371,9 @@ namespace SDKOCPrintGUI.Classes
 								sID = Child.FirstChild["ModuleData"].GetAttribute("id");
 								Child.FirstChild["ModuleData"].SetAttribute("id", sID + "freeze");
 								Child.FirstChild["ModuleStatus"].SetAttribute("Status", "StatusError");
-								((XmlNode)Child.Attributes["enabled"]).Value			= "false";
-								((XmlNode)Child.Attributes["selectedDefault"]).Value	= "false";
-								((XmlNode)Child.Attributes["isPrintable"]).Value		= "false";
+								Child.Attributes["enabled"].Value = "false";
+								Child.Attributes["selectedDefault"].Value = "false";
+								Child.Attributes["isPrintable"].Value = "false";
 							}
 						}
 						catch
@@ -516,7 +515,7 @@ namespace SDKOCPrintGUI.Classes
 												xmlList = root.FirstChild.ChildNodes;									
 												try
 												{
-													sModuleID = ((XmlNode)root.Attributes["id"]).Value;
+													sModuleID = root.Attributes["id"].Value;
 												}
 												catch(Exception roote4)
 												{
@@ -774,27 +773,27 @@ namespace SDKOCPrintGUI.Classes
 										{
 											// The status name is taken from Data.EnumStatusType by
 											// numeric value, so both enums must share values.
-											string strstr = System.Enum.GetName(typeof(Data.EnumStatusType),eModuleStatus);
-											string str = "";
+											string strStatusName = System.Enum.GetName(typeof(Data.EnumStatusType),eModuleStatus);
+											string strChildId = "";
 											if (Child.Name == "PrintData")
 											{
-												str = Child["ModuleData"].GetAttribute("id");
-												if (strModuleId == str)
+												strChildId = Child["ModuleData"].GetAttribute("id");
+												if (strModuleId == strChildId)
 												{
-													Logging.LogHelper.AddLog("..SDKOCPrintGUI \t| clsSDKOCPrintBO.SetNodeStatus " + strModuleId + " == " + str);
+													Logging.LogHelper.AddLog("..SDKOCPrintGUI \t| clsSDKOCPrintBO.SetNodeStatus " + strModuleId + " == " + strChildId);
 													//Set the staus into the XmlString
-													Child["ModuleStatus"].SetAttribute("Status", strstr);
+													Child["ModuleStatus"].SetAttribute("Status", strStatusName);
 													xmlSDKXml.SynchPrintCtalogEntry((Data.EnumStatusType)eModuleStatus, ref entry);
 												}
 											}
 											else if (Child.Name == "PrintCatalogEntry")
 											{
-												str = Child.FirstChild["ModuleData"].GetAttribute("id");
-												if (strModuleId == str)
+												strChildId = Child.FirstChild["ModuleData"].GetAttribute("id");
+												if (strModuleId == strChildId)
 												{
-													Logging.LogHelper.AddLog("..SDKOCPrintGUI \t| clsSDKOCPrintBO.SetNodeStatus " + strModuleId + " == " + str);
+													Logging.LogHelper.AddLog("..SDKOCPrintGUI \t| clsSDKOCPrintBO.SetNodeStatus " + strModuleId + " == " + strChildId);
 													//Set the staus into the XmlString
-													Child.FirstChild["ModuleStatus"].SetAttribute("Status", strstr);
+													Child.FirstChild["ModuleStatus"].SetAttribute("Status", strStatusName);
 													xmlSDKXml.SynchPrintCtalogEntry((Data.EnumStatusType)eModuleStatus, ref entry);
 												}
 											}
@@ -871,7 +870,7 @@ namespace SDKOCPrintGUI.Classes
 							{
 								// A failed notification stores an error catalog for the module
 								// instead of its real one, and GetPrintCatalog is then skipped.
-								strTestXMLCatalogEntry = GetXmlEroorString((string)m_Modules_ID[index]);
+								strTestXMLCatalogEntry = GetXmlErrorString((string)m_Modules_ID[index]);
 								Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| getModuleInfo.Exception.ptrModulePrint.Notify = " + eret9.Message  + "\n" );
 							}
 							Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| getModuleInfo Init for Module = " + index.ToString());
@@ -896,7 +895,7 @@ namespace SDKOCPrintGUI.Classes
 							// A catalog is appended even on failure, so m_ModulesXmlData stays
 							// index-aligned with m_Modules. GetModulesTree and GetModuleInterface
 							// rely on that alignment.
-							strTestXMLCatalogEntry = GetXmlEroorString((string)m_Modules_ID[index]);
+							strTestXMLCatalogEntry = GetXmlErrorString((string)m_Modules_ID[index]);
 							Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| getModuleInfo Catch GetPrintCatalog " + eret11.ToString() + "\n" );
 						}
 						m_ModulesXmlData.Add(strTestXMLCatalogEntry);
@@ -1019,13 +1018,12 @@ namespace SDKOCPrintGUI.Classes
 			if (strModuleId != "")
 			{
 				string XMLCatalogEntry = "";
-				string pareantID = "";
-				XmlNode root=null;
-				root = GetCatalogEntry(strModuleId);
+				string parentID = "";
+				XmlNode root = GetCatalogEntry(strModuleId);
 				if (root != null)
 				{
-					pareantID = GetParentIdOfCatalogEntry(root);
-					if (pareantID != "")
+					parentID = GetParentIdOfCatalogEntry(root);
+					if (parentID != "")
 					{
 						FreezePrintCatalogEntry(ref root);
                         if (clearChildNode == true)
@@ -1050,10 +1048,10 @@ namespace SDKOCPrintGUI.Classes
                         // The frozen copy is passed as new data. Because its text differs from the
                         // stored text, the replacement always happens once the parent id is
                         // matched.
-                        XMLCatalogEntry = ChangePrintCatalogEntry(ref pareantID, root.OuterXml);
+                        XMLCatalogEntry = ChangePrintCatalogEntry(ref parentID, root.OuterXml);
 						if (m_OnUpdateTreeNode != null && XMLCatalogEntry.Length != 0)
 						{
-							m_OnUpdateTreeNode(pareantID, XMLCatalogEntry);
+							m_OnUpdateTreeNode(parentID, XMLCatalogEntry);
 						}
 						if (m_OnSetTreeNodeToError != null && XMLCatalogEntry.Length != 0)
 						{
@@ -1219,18 +1217,17 @@ namespace SDKOCPrintGUI.Classes
 				}
 				for (; i<requests.Length ; i++)
 				{
-					object[] arg;
-					arg=(object[])requests[i];
+					object[] arg = (object[])requests[i];
 					string ModuleID = (string)arg[0];
 					
 					//These calls will be needed /SDKOCPrintGUI got new printdata
 					try
 					{
-						SDKOCPRINTTYPELIBLib.ISDKOCPrintModuleCallback itf_eingabe = (SDKOCPRINTTYPELIBLib.ISDKOCPrintModuleCallback) this;
+						SDKOCPRINTTYPELIBLib.ISDKOCPrintModuleCallback itfCallback = this;
 
-						if (itf_eingabe != null)
+						if (itfCallback != null)
 						{
-							itf_eingabe.OnPrintCatalogChanged(ModuleID);
+							itfCallback.OnPrintCatalogChanged(ModuleID);
 						}
 					}
 					catch(Exception)
@@ -1257,8 +1254,7 @@ namespace SDKOCPrintGUI.Classes
 				Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| ScanAllPrintModules::ModulesCounter : " + PrintModules.Count.ToString());
 				for(int i = 0; i < PrintModules.Count; i++)
 				{
-					object[] arg;
-					arg=(object[])PrintModules[i];
+					object[] arg = (object[])PrintModules[i];
 					m_Modules.Add(arg[0]);
 					m_Modules_ID.Add((string)arg[1]);					
 				}
@@ -1334,40 +1330,40 @@ namespace SDKOCPrintGUI.Classes
 
 			int iModuleCount = m_Modules.Count;
 			object [] subModArray=null;
-			int eCounter=0;
+			int iModuleIndex=0;
 			Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| SearchPrintableSubmodules::begin");
-			while (eCounter< iModuleCount  && iModuleCount >0)
+			while (iModuleIndex< iModuleCount  && iModuleCount >0)
 			{
 				SDKTYPELIBLib.ISDKModule2 ptrModule2=null;
 				SDKOCPRINTTYPELIBLib.ISDKOCModulePrint ptrModulePrint=null;
 				try
 				{
-					ptrModulePrint=(SDKOCPRINTTYPELIBLib.ISDKOCModulePrint)m_Modules[eCounter];
+					ptrModulePrint=(SDKOCPRINTTYPELIBLib.ISDKOCModulePrint)m_Modules[iModuleIndex];
 				}
 				catch(Exception eModPrintEx)
 				{
 					Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| SearchPrintableSubmodules " + eModPrintEx.Message);
-					Logging.LogHelper.AddLog("  |  " + m_Modules[eCounter].ToString());
+					Logging.LogHelper.AddLog("  |  " + m_Modules[iModuleIndex].ToString());
 				}
 				try
 				{
-					ptrModule2=(SDKTYPELIBLib.ISDKModule2)m_Modules[eCounter];
+					ptrModule2=(SDKTYPELIBLib.ISDKModule2)m_Modules[iModuleIndex];
 				}
 				catch
 				{
 					Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| SearchPrintableSubmodules ->catch mod2");
 				}
 				// A sub-module has no id of its own: it is described by its parent's.
-				string strParentID = (string)m_Modules_ID[eCounter];
+				string strParentID = (string)m_Modules_ID[iModuleIndex];
 				if(ptrModulePrint==null)
 				{
 					Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| SearchPrintableSubmodules ->modPrint == null " );
 					//this module has no print interface: remove it and its id from the lists
-					m_Modules.RemoveAt(eCounter);
-					m_Modules_ID.RemoveAt(eCounter);
+					m_Modules.RemoveAt(iModuleIndex);
+					m_Modules_ID.RemoveAt(iModuleIndex);
 					iModuleCount--;
 				}else{
-					eCounter+=1;
+					iModuleIndex+=1;
 				}
 				if(ptrModule2!=null)
 				{
@@ -1550,14 +1546,14 @@ namespace SDKOCPrintGUI.Classes
 				{
 					if (bUpdateTreeTag)
 					{
-						bool bPrintForPrinting = myCatalogTag.selectedForPrinting;
+						bool bSelectedForPrinting = myCatalogTag.selectedForPrinting;
 						myCatalogTag.Copy(ref cat);
-						string Label = myCatalogTag.description;
-						Label += " [";
-						Label += LocHelper.GetString("Label.Module" + myCatalogTag.PrintData.ModuleStatus.Status.ToString());
-						Label += "]";
-						node.Text = Label;
-						myCatalogTag.selectedForPrinting = bPrintForPrinting;
+						string sLabel = myCatalogTag.description;
+						sLabel += " [";
+						sLabel += LocHelper.GetString("Label.Module" + myCatalogTag.PrintData.ModuleStatus.Status.ToString());
+						sLabel += "]";
+						node.Text = sLabel;
+						myCatalogTag.selectedForPrinting = bSelectedForPrinting;
 					}
 					else
 					{
@@ -1957,10 +1953,9 @@ namespace SDKOCPrintGUI.Classes
 				{
 					if ((m_CatalogChangeRequest != null) && (m_CatalogChangeRequest.Count != 0))
 					{
-						object[] arg;
-						arg=(object[])m_CatalogChangeRequest[0];
+						object[] arg = (object[])m_CatalogChangeRequest[0];
 						strModuleId = (string)arg[0];
-						m_CatalogChangeRequest.Remove((object[])m_CatalogChangeRequest[0]);
+						m_CatalogChangeRequest.Remove(m_CatalogChangeRequest[0]);
 						Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| PrintCatalogChanged::m_CatalogChangeRequest[0] = " + strModuleId);
 						Logging.LogHelper.AddLog("..clsSDKOCPrintBO \t| PrintCatalogChanged::m_CatalogChangeRequest.Count = " + m_CatalogChangeRequest.Count.ToString());
 					}
