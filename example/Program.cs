@@ -16,19 +16,17 @@ namespace SDKOCPrintGUI.Example
 	public class CatalogFileModule : ISDKOCModulePrint
 	{
 		private readonly string m_sFile;
-		private object m_Callback = null;
 
 		public CatalogFileModule(string sFile)
 		{
 			m_sFile = sFile;
 		}
 
+		/// <summary>
+		/// The file never changes while shown, so the callback handed in is not needed.
+		/// </summary>
 		public void Notify(enumNotifyType eNotifyType, object oParameter)
 		{
-			if (eNotifyType == enumNotifyType.CALLBACK_POINTER)
-			{
-				m_Callback = oParameter;
-			}
 		}
 
 		public void GetPrintCatalog(string bstrModuleID, ref string bstrXmlCatalog)
